@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no members, so all behaviour comes from Entity.
+/// </summary>
+public class Props : Entity {
+
+}

@@ -1,0 +1,60 @@
+using UnityEngine;
+
+public class ToggleButtonColorModifier : MonoBehaviour
+{
+	public ColliderToggleButton toggleButton;
+	public Renderer targetRenderer;
+	public Color normalColor = Color.white;
+	public Color selectedColor = Color.white;
+	
+	
+	void OnEnable()
+	{
+		// Removing before adding keeps a repeated enable from subscribing the handler twice. This
+		// runs before Start, so toggleButton has to be assigned in the inspector.
+		toggleButton.ButtonSelectedStateChangedEvent -= OnSelected;
+		toggleButton.ButtonSelectedStateChangedEvent += OnSelected;
+	}
+	
+	void OnDisable()
+	{
+		toggleButton.ButtonSelectedStateChangedEvent -= OnSelected;
+	}
+	
+	
+	// Use this for initialization
+	void Start()
+	{
+		if (targetRenderer == null)
+		{
+			targetRenderer = GetComponent<Renderer>();
+		}
+		
+		if (toggleButton == null)
+		{
+			toggleButton = GetComponent<ColliderToggleButton>();
+		}
+	}
+	
+	
+	void OnSelected(ColliderToggleButton sender)
+	{
+		// Reads the toggle's current state directly rather than the sender.
+		if (toggleButton.isSelected)
+		{
+			ChangeColor(selectedColor);
+		}
+		else
+		{
+			ChangeColor(normalColor);
+		}
+	}
+	
+	
+	void ChangeColor(Color color)
+	{
+		// Renderer.material creates an instance for this renderer, so the shared material stays
+		// untouched.
+		targetRenderer.material.color = color;
+	}
+}

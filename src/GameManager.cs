@@ -4,12 +4,6 @@ using System.Collections.Generic;
 using GameJolt.UI;
 using DG.Tweening;
 
-public enum GameState
-{
-	Play,
-	GameOver
-}
-
 public class GameManager : Singleton<GameManager>
 {
 	const string KeyBestScore = "BestScore";
@@ -116,7 +110,7 @@ public class GameManager : Singleton<GameManager>
 	{
 		// Only the first call in a run records the score and shows the panel; later calls from the
 		// timer or a kill are ignored.
-		if (gameState != GameState.Play) return;
+		if (gameState != GameState.Started) return;
 
 		Debug.Log("Game over");
 		RecordScore();
@@ -160,7 +154,7 @@ public class GameManager : Singleton<GameManager>
 
 	void Update()
 	{
-		if (gameState == GameState.Play)
+		if (gameState == GameState.Started)
 		{
 			if (Input.GetKeyDown(KeyCode.Escape))
 			{

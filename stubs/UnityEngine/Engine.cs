@@ -25,6 +25,10 @@ namespace UnityEngine
 		static float fixedClock;
 		internal static bool inFixedStep;
 		internal static int frameCount;
+		/// <summary>Bumped whenever objects or components come, go, or switch on or off.</summary>
+		internal static int version;
+		static int activeVersion = -1;
+		static Component[] active;
 		internal static int? pendingLoad;
 		internal static AsyncOperation pendingOperation;
 
@@ -57,7 +61,7 @@ namespace UnityEngine
 		{
 			foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); pendingAwake.Clear(); coroutines.Clear(); destroys.Clear(); scenes.Clear();
-			pendingLoad = null; pendingOperation = null; fixedClock = 0; frameCount = 0;
+			pendingLoad = null; pendingOperation = null; fixedClock = 0; frameCount = 0; version++;
 			Time.Reset(); Input.Reset(); Physics2D.Reset(); Go.Reset(); DG.Tweening.DOTween.Reset();
 			Application.loadedLevel = 0; Application.loadedLevelName = "";
 			Random.InitState(0);
@@ -119,8 +123,16 @@ namespace UnityEngine
 			else if (pendingLoad != null) DoLoad(pendingLoad.Value);
 		}
 
-		internal static IEnumerable<Component> ActiveComponents() =>
-			objects.Where(g => !g.destroyed && g.inScene && g.activeInHierarchy).SelectMany(g => g.components).Where(c => !c.destroyed).ToArray();
+		/// <summary>The components of the active scene objects, kept until something changes.</summary>
+		internal static Component[] ActiveComponents()
+		{
+			if (activeVersion != version)
+			{
+				active = objects.Where(g => !g.destroyed && g.inScene && g.activeInHierarchy).SelectMany(g => g.components).Where(c => !c.destroyed).ToArray();
+				activeVersion = version;
+			}
+			return active;
+		}
 
 		static IEnumerable<MonoBehaviour> ActiveBehaviours() => ActiveComponents().OfType<MonoBehaviour>().Where(b => b.enabled && b.awoken);
 
@@ -170,6 +182,7 @@ namespace UnityEngine
 
 		internal static void ComponentAdded(Component c)
 		{
+			version++;
 			if (!c.go.inScene) return;
 			if (deferring) pendingAwake.Add(c);
 			else if (c.go.activeInHierarchy) Wake(c);
@@ -207,6 +220,7 @@ namespace UnityEngine
 
 		internal static void ActiveChanged(GameObject go, bool active)
 		{
+			version++;
 			if (!go.inScene) return;
 			foreach (var g in Subtree(go))
 			{
@@ -225,6 +239,7 @@ namespace UnityEngine
 
 		internal static void LeaveScene(GameObject go)
 		{
+			version++;
 			foreach (var g in Subtree(go))
 			{
 				g.inScene = false;
@@ -335,6 +350,7 @@ namespace UnityEngine
 		static void DestroyNow(Object target)
 		{
 			if (Object.IsNull(target)) return;
+			version++;
 			if (target is GameObject go)
 			{
 				var tree = Subtree(go).ToArray();

@@ -68,6 +68,7 @@ namespace UnityEngine
 		/// <summary>Finds a component of the type on an active scene object.</summary>
 		public static Object FindObjectOfType(Type type) => Engine.ActiveComponents().FirstOrDefault(type.IsInstanceOfType);
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static T[] FindObjectsOfType<T>() where T : Object => Engine.ActiveComponents().OfType<T>().ToArray();
 	}
 
 	public sealed class GameObject : Object
@@ -84,6 +85,7 @@ namespace UnityEngine
 			tf = new Transform { go = this };
 			components.Add(tf);
 			Engine.objects.Add(this);
+			Engine.version++;
 		}
 
 		public GameObject gameObject => this;
@@ -238,6 +240,7 @@ namespace UnityEngine
 				parentTransform?.children.Remove(this);
 				parentTransform = value;
 				value?.children.Add(this);
+				Engine.version++;
 				position = p;
 				rotation = r;
 				if (value != null)

@@ -93,7 +93,18 @@ namespace UnityEngine
 		static HashSet<(Collider2D, Collider2D)> triggers = new HashSet<(Collider2D, Collider2D)>();
 		static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
-		internal static IEnumerable<Collider2D> Colliders() => Engine.ActiveComponents().OfType<Collider2D>().Where(c => c.enabled);
+		static Collider2D[] colliderCache;
+		static int colliderVersion = -1;
+
+		internal static IEnumerable<Collider2D> Colliders()
+		{
+			if (colliderVersion != Engine.version)
+			{
+				colliderCache = Engine.ActiveComponents().OfType<Collider2D>().ToArray();
+				colliderVersion = Engine.version;
+			}
+			return colliderCache.Where(c => c.enabled);
+		}
 
 		internal static void Reset()
 		{
@@ -144,6 +155,7 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			var colliders = Colliders().ToList();
+			var bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
 			var touching = new HashSet<(Collider2D, Collider2D)>();
 			var hits = new List<(Collider2D self, Collider2D other, Vector2 velocity)>();
 			foreach (var body in Engine.ActiveComponents().OfType<Rigidbody2D>().ToArray())
@@ -152,7 +164,7 @@ namespace UnityEngine
 				if (!body.isKinematic) body.velocity += (gravity * body.gravityScale + body.force / body.mass) * dt;
 				body.force = Vector2.zero;
 				Vector2 move = body.velocity * dt;
-				var own = colliders.Where(c => c.attachedRigidbody == body).ToList();
+				var own = colliders.Where(c => bodyOf[c] == body).ToList();
 				for (int axis = 0; axis < 2; axis++)
 				{
 					var delta = Vector3.zero;
@@ -160,7 +172,7 @@ namespace UnityEngine
 					body.transform.position += delta;
 					if (body.isKinematic || delta[axis] == 0) continue;
 					foreach (var self in own.Where(c => !c.isTrigger))
-						foreach (var other in colliders.Where(c => !c.isTrigger && c.attachedRigidbody != body))
+						foreach (var other in colliders.Where(c => !c.isTrigger && bodyOf[c] != body))
 						{
 							Bounds a = self.bounds, b = other.bounds;
 							if (!Overlap(a, b)) continue;
@@ -185,14 +197,11 @@ namespace UnityEngine
 			contacts = touching;
 
 			var overlapping = new HashSet<(Collider2D, Collider2D)>();
-			for (int i = 0; i < colliders.Count; i++)
-				for (int j = i + 1; j < colliders.Count; j++)
-				{
-					Collider2D a = colliders[i], b = colliders[j];
-					if ((a.isTrigger || b.isTrigger) && (a.attachedRigidbody != null || b.attachedRigidbody != null)
-					    && a.attachedRigidbody != b.attachedRigidbody && Overlap(a.bounds, b.bounds))
+			var boundsOf = colliders.ToDictionary(c => c, c => c.bounds);
+			foreach (var a in colliders.Where(c => bodyOf[c] != null))
+				foreach (var b in colliders)
+					if ((a.isTrigger || b.isTrigger) && bodyOf[a] != bodyOf[b] && Overlap(boundsOf[a], boundsOf[b]))
 						overlapping.Add(Pair(a, b));
-				}
 			foreach (var (a, b) in triggers.Except(overlapping).ToArray())
 				if (!a.destroyed && !b.destroyed)
 				{

@@ -3,6 +3,7 @@
 // selected object of the event system, and the shadow vertex effect. Nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
@@ -136,8 +137,24 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		[field: SerializeField] public bool isOn { get; set; }
+		[SerializeField] bool on;
+
+		/// <summary>Scene data: turning this toggle on turns the others of its group off.</summary>
+		[field: SerializeField] public ToggleGroup group { get; set; }
+
+		public bool isOn
+		{
+			get => on;
+			set
+			{
+				on = value;
+				if (value && group != null)
+					foreach (var other in Engine.ActiveComponents().OfType<Toggle>()) if (other != this && other.group == group) other.on = false;
+			}
+		}
 	}
+
+	public class ToggleGroup : UIBehaviour { }
 
 	public struct UIVertex
 	{

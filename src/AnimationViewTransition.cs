@@ -11,6 +11,7 @@ public class AnimationViewTransition : ViewTransition
 	
 	public override IEnumerator TransitioningViewReady()
 	{
+		isTransitioning = true;
 		// Waits until every clip on the Animation has stopped, not only this one.
 		viewAnimation.Play(viewReadyClip.name);
 		
@@ -18,10 +19,12 @@ public class AnimationViewTransition : ViewTransition
 		{
 			yield return null;
 		}
+		isTransitioning = false;
 	}
 	
 	public override IEnumerator TransitioningViewClosed()
 	{
+		isTransitioning = true;
 		// The coroutine ends only when the Animation stops playing; a looping clip keeps it
 		// running.
 		viewAnimation.Play(viewClosedClip.name);
@@ -30,5 +33,6 @@ public class AnimationViewTransition : ViewTransition
 		{
 			yield return null;
 		}
+		isTransitioning = false;
 	}
 }

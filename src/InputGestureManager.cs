@@ -39,6 +39,7 @@ public class InputGestureManager : MonoBehaviour {
 	
 	private void Update () {
 		UpdateMousePinch();
+		UpdateTouchPinchGesture();
 	}
 
 	private void UpdateTouchPinchGesture () {
@@ -49,7 +50,7 @@ public class InputGestureManager : MonoBehaviour {
 			var touchZero = Input.touches[0];
 			var touchOne = Input.touches[1];
 			
-			if (touchZero.phase == TouchPhase.Began || touchOne.phase == TouchPhase.Began) {
+			if (touchZero.phase == TouchPhase.Moved || touchOne.phase == TouchPhase.Moved) {
 
 				if (touchZero.phase == TouchPhase.Began || touchZero.phase == TouchPhase.Moved) {
 					if (touchOne.phase == TouchPhase.Began || touchOne.phase == TouchPhase.Moved) {

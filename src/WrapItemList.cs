@@ -345,7 +345,7 @@ public class WrapItemList : SlideItemList
 			}
 			else
 			{
-				nextSnapAreaBoundDistance = listContentSize / 2 - nextSnapAreaBound + targetScrollAmount - listContentSize / 2;
+				nextSnapAreaBoundDistance = listContentSize / 2 - nextSnapAreaBound + targetScrollAmount + listContentSize / 2;
 			}
 		}
 		else

@@ -1,7 +1,8 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class StringHelperTests
+public class StringHelperTests : EngineTest
 {
 	[Fact]
 	public void WrapWordBreaksAtWhitespaceAndInsideLongWords()
@@ -18,5 +19,21 @@ public class StringHelperTests
 		Assert.Equal("1, 2, 3", new[] { 1, 2, 3 }.Implode(", "));
 		Assert.Equal("", new int[0].Implode(", "));
 		Assert.Equal("cba", StringHelper.ReverseString("abc"));
+	}
+
+	[Fact]
+	public void WrapTextMeshKeepsToTheLineLimitAndEndsWithAnEllipsis()
+	{
+		var mesh = new GameObject("Text").AddComponent<TextMesh>();
+		mesh.text = "title";
+		string[] Wrap(string text, float width, int lines = int.MaxValue, bool ellipsis = true) =>
+			StringHelper.WrapTextMesh(mesh, text, width, lines, ellipsis).Split('\n').Select(l => l.Trim()).ToArray();
+		Assert.Equal(new[] { "aaa bbb", "ccc ddd" }, Wrap("aaa bbb ccc ddd", 8));
+		Assert.Equal(new[] { "aaa bbb", "ccc ddd" }, Wrap("aaa bbb ccc ddd", 8, 2));
+		Assert.Equal(new[] { "aaa b..." }, Wrap("aaa bbb ccc ddd", 8, 1));
+		Assert.Equal(new[] { "aaa bbb" }, Wrap("aaa bbb ccc ddd", 8, 1, false));
+		Assert.Equal(new[] { "abcde", "fg..." }, Wrap("abcdefghijkl", 5, 2));
+		Assert.Equal(new[] { "aaa bbb", "ccc d..." }, Wrap("aaa bbb\nccc ddd eee", 8, 2));
+		Assert.Equal("title", mesh.text);
 	}
 }

@@ -106,7 +106,6 @@ public abstract class AbstractGoTween
 	public bool autoRemoveOnComplete { get; set; } = true;
 	public GoUpdateType updateType { get; protected set; }
 	public float totalElapsedTime { get; protected set; }
-	public bool isComplete => state == GoTweenState.Complete;
 
 	public void play()
 	{
@@ -114,8 +113,6 @@ public abstract class AbstractGoTween
 		state = GoTweenState.Running;
 		Go.addTween(this);
 	}
-
-	public void pause() => state = GoTweenState.Paused;
 
 	public void destroy()
 	{
@@ -136,7 +133,6 @@ public abstract class AbstractGoTween
 public class GoTween : AbstractGoTween
 {
 	readonly List<AbstractTweenProperty> properties;
-	readonly Action<AbstractGoTween> onCompleteHandler;
 	bool prepared;
 
 	public object target { get; }
@@ -148,7 +144,6 @@ public class GoTween : AbstractGoTween
 		this.duration = duration;
 		easeType = config.easeType;
 		updateType = config.updateType;
-		onCompleteHandler = config.onCompleteHandler;
 		state = GoTweenState.Running;
 		properties = config.properties.ToList();
 		foreach (var p in properties) p.init(this);
@@ -171,7 +166,6 @@ public class GoTween : AbstractGoTween
 		foreach (var p in properties) p.tick(totalElapsedTime);
 		if (totalElapsedTime < duration) return false;
 		state = GoTweenState.Complete;
-		onCompleteHandler?.Invoke(this);
 		return true;
 	}
 }
@@ -219,7 +213,6 @@ public class GoTweenConfig
 	internal readonly List<AbstractTweenProperty> properties = new List<AbstractTweenProperty>();
 	internal GoEaseType easeType;
 	internal GoUpdateType updateType;
-	internal Action<AbstractGoTween> onCompleteHandler;
 
 	public GoTweenConfig floatProp(string propertyName, float endValue, bool isRelative = false) =>
 		addTweenProperty(new MemberTweenProperty<float>(propertyName, endValue, isRelative, (a, b) => a + b, (a, b, t) => a + (b - a) * t));
@@ -229,7 +222,6 @@ public class GoTweenConfig
 
 	public GoTweenConfig scale(Vector3 endValue, bool isRelative = false) => Vector("localScale", endValue, isRelative);
 	public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false) => Vector("localPosition", endValue, isRelative);
-	public GoTweenConfig position(Vector3 endValue, bool isRelative = false) => Vector("position", endValue, isRelative);
 
 	GoTweenConfig Vector(string member, Vector3 endValue, bool isRelative) =>
 		addTweenProperty(new MemberTweenProperty<Vector3>(member, endValue, isRelative, (a, b) => a + b, (a, b, t) => a + (b - a) * t));
@@ -249,12 +241,6 @@ public class GoTweenConfig
 	public GoTweenConfig setUpdateType(GoUpdateType updateType)
 	{
 		this.updateType = updateType;
-		return this;
-	}
-
-	public GoTweenConfig onComplete(Action<AbstractGoTween> onComplete)
-	{
-		onCompleteHandler = onComplete;
 		return this;
 	}
 }

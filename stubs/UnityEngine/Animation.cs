@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, ClampForever = 8 }
 
 	public class AnimationEvent
 	{
@@ -22,7 +22,6 @@ namespace UnityEngine
 		/// <summary>Host-facing setter: the clip's length in seconds.</summary>
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public AnimationEvent[] events => eventList.ToArray();
 
 		public void AddEvent(AnimationEvent evt) => eventList.Add(evt);
 
@@ -41,7 +40,6 @@ namespace UnityEngine
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }
 		public float time { get; set; }
-		public float speed { get; set; } = 1;
 		public bool enabled { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public float length => clip.length;
@@ -122,7 +120,7 @@ namespace UnityEngine
 			{
 				float from = s.fresh ? -1 : s.time;
 				s.fresh = false;
-				s.time += deltaTime * s.speed;
+				s.time += deltaTime;
 				s.clip.SendEvents(gameObject, from, s.time);
 				if (s.time < s.length) continue;
 				if (s.wrapMode == WrapMode.Loop && s.length > 0) s.time %= s.length;
@@ -153,8 +151,6 @@ namespace UnityEngine
 		int current = -1;
 		float time;
 		bool fresh;
-
-		public float speed { get; set; } = 1;
 
 		/// <summary>Host-facing: adds a state of the controller with the clip it plays.</summary>
 		public void AddState(string name, AnimationClip clip = null)
@@ -196,7 +192,7 @@ namespace UnityEngine
 			var clip = stateClips[current];
 			float from = fresh ? -1 : time;
 			fresh = false;
-			time += deltaTime * speed;
+			time += deltaTime;
 			if (clip == null) return;
 			clip.SendEvents(gameObject, from, time);
 			if (time >= clip.length)

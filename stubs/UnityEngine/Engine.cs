@@ -94,9 +94,7 @@ namespace UnityEngine
 			Go.Update(GoUpdateType.Update, Time.deltaTime);
 			Go.Update(GoUpdateType.TimeScaleIndependentUpdate, Time.unscaledDeltaTime);
 			DG.Tweening.DOTween.Update(Time.deltaTime);
-			Resume(c => (c.wait == Coroutine.Wait.Frame && c.yieldFrame < frameCount)
-			            || (c.wait == Coroutine.Wait.Seconds && Time.time >= c.resumeTime)
-			            || (c.wait == Coroutine.Wait.Async && c.operation.isDone));
+			Resume(c => c.wait == Coroutine.Wait.Frame && c.yieldFrame < frameCount);
 			foreach (var c in ActiveComponents().OfType<IFrameAdvance>().ToArray()) c.Advance(Time.deltaTime);
 			Broadcast("LateUpdate");
 			Go.Update(GoUpdateType.LateUpdate, Time.deltaTime);
@@ -412,15 +410,13 @@ namespace UnityEngine
 					foreach (var waiter in c.waiters.ToArray()) Advance(waiter);
 					return;
 				}
-				var nested = c.routine.Current as Coroutine;
-				if (c.routine.Current is IEnumerator inner) nested = StartCoroutine(c.owner, inner);
 				switch (c.routine.Current)
 				{
 					case WaitForFixedUpdate _: c.wait = Coroutine.Wait.Fixed; return;
 					case WaitForEndOfFrame _: c.wait = Coroutine.Wait.EndOfFrame; return;
-					case WaitForSeconds s: c.wait = Coroutine.Wait.Seconds; c.resumeTime = Time.time + s.seconds; return;
-					case AsyncOperation op: c.wait = Coroutine.Wait.Async; c.operation = op; return;
 				}
+				var nested = c.routine.Current as Coroutine;
+				if (c.routine.Current is IEnumerator inner) nested = StartCoroutine(c.owner, inner);
 				if (nested != null)
 				{
 					if (nested.done) continue;

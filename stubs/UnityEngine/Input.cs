@@ -35,9 +35,6 @@ namespace UnityEngine
 		{
 			["Jump"] = new[] { KeyCode.Space },
 			["Fire1"] = new[] { KeyCode.LeftControl, KeyCode.Mouse0 },
-			["Fire2"] = new[] { KeyCode.LeftAlt, KeyCode.Mouse1 },
-			["Submit"] = new[] { KeyCode.Return, KeyCode.Space },
-			["Cancel"] = new[] { KeyCode.Escape },
 		};
 
 		static HashSet<KeyCode> held = new HashSet<KeyCode>(), now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
@@ -87,7 +84,6 @@ namespace UnityEngine
 
 		public static bool GetButton(string buttonName) => buttons[buttonName].Any(GetKey);
 		public static bool GetButtonDown(string buttonName) => GetButton(buttonName) && !buttons[buttonName].Any(before.Contains);
-		public static bool GetButtonUp(string buttonName) => !GetButton(buttonName) && buttons[buttonName].Any(before.Contains);
 
 		/// <summary>Horizontal and Vertical on the arrows and WASD, without smoothing; other axes as
 		/// the host set them.</summary>
@@ -143,7 +139,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) => Set(Data.ints, key, value);
 		public static void SetFloat(string key, float value) => Set(Data.floats, key, value);
 		public static void SetString(string key, string value) => Set(Data.strings, key, value);
-		public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
 
 		public static void DeleteKey(string key)
 		{

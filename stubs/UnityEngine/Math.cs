@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 		public static Vector2 zero => new Vector2(0, 0);
-		public static Vector2 one => new Vector2(1, 1);
 		public static Vector2 up => new Vector2(0, 1);
 		public static Vector2 right => new Vector2(1, 0);
 
@@ -193,8 +192,6 @@ namespace UnityEngine
 
 		internal Matrix4x4(N.Matrix4x4 m) { this.m = m; }
 
-		public static Matrix4x4 identity => new Matrix4x4(N.Matrix4x4.Identity);
-
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4(
 			N.Matrix4x4.CreateScale(s.x, s.y, s.z) *
 			N.Matrix4x4.CreateFromQuaternion(new N.Quaternion(q.x, q.y, q.z, q.w)) *
@@ -205,8 +202,6 @@ namespace UnityEngine
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => new Matrix4x4(b.m * a.m);
 
 		public Vector3 MultiplyPoint3x4(Vector3 p) { var r = N.Vector3.Transform(new N.Vector3(p.x, p.y, p.z), m); return new Vector3(r.X, r.Y, r.Z); }
-		public Vector3 MultiplyPoint(Vector3 p) => MultiplyPoint3x4(p);
-		public Vector3 MultiplyVector(Vector3 v) { var r = N.Vector3.TransformNormal(new N.Vector3(v.x, v.y, v.z), m); return new Vector3(r.X, r.Y, r.Z); }
 	}
 
 	public struct Color
@@ -217,13 +212,8 @@ namespace UnityEngine
 		public Color(float r, float g, float b) : this(r, g, b, 1) { }
 
 		public static Color white => new Color(1, 1, 1, 1);
-		public static Color black => new Color(0, 0, 0, 1);
-		public static Color clear => new Color(0, 0, 0, 0);
 		public static Color red => new Color(1, 0, 0, 1);
-		public static Color green => new Color(0, 1, 0, 1);
-		public static Color blue => new Color(0, 0, 1, 1);
 		public static Color cyan => new Color(0, 1, 1, 1);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -267,7 +257,6 @@ namespace UnityEngine
 
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
-		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 	}
 
@@ -298,12 +287,11 @@ namespace UnityEngine
 
 		public Vector3 origin { get; set; }
 		public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-		public Vector3 GetPoint(float distance) => origin + _direction * distance;
 
-		/// <summary>Slab test against an axis-aligned box; axes set false are left out (2D casts).</summary>
-		internal static bool IntersectBox(Vector3 origin, Vector3 dir, Vector3 min, Vector3 max, int axes, out float enter, out int hitAxis)
+		/// <summary>Slab test against an axis-aligned box over the first axes (2 for 2D casts).</summary>
+		internal static bool IntersectBox(Vector3 origin, Vector3 dir, Vector3 min, Vector3 max, int axes, out float enter)
 		{
-			enter = 0; hitAxis = -1;
+			enter = 0;
 			float exit = float.PositiveInfinity;
 			for (int i = 0; i < axes; i++)
 			{
@@ -314,7 +302,7 @@ namespace UnityEngine
 				}
 				float t1 = (min[i] - origin[i]) / dir[i], t2 = (max[i] - origin[i]) / dir[i];
 				if (t1 > t2) (t1, t2) = (t2, t1);
-				if (t1 > enter) { enter = t1; hitAxis = i; }
+				enter = Math.Max(enter, t1);
 				exit = Math.Min(exit, t2);
 				if (enter > exit) return false;
 			}
@@ -342,7 +330,6 @@ namespace UnityEngine
 		public static float Floor(float f) => (float)Math.Floor(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f);
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		/// <summary>1 for zero and positive values, -1 for negative ones.</summary>
 		public static float Sign(float f) => f >= 0 ? 1 : -1;
 		public static float Sin(float f) => (float)Math.Sin(f);
@@ -360,7 +347,6 @@ namespace UnityEngine
 		/// <summary>Restarts the sequence; the engine starts from seed 0 so runs repeat.</summary>
 		public static void InitState(int seed) => random = new System.Random(seed);
 
-		public static float value => (float)random.NextDouble();
 		/// <summary>Both ends included.</summary>
 		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
 		/// <summary>max excluded; returns min when max is not above it.</summary>

@@ -186,8 +186,6 @@ namespace UnityEngine
 		/// <summary>Runs the routine up to its first yield now; it stops when this object is switched
 		/// off or destroyed.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-
-		public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -220,12 +218,9 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentTransform == null ? ls : Vector3.Scale(parentTransform.lossyScale, ls);
 		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Transform root => parentTransform == null ? this : parentTransform.root;
 		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
 		/// <summary>Keeps the world position, rotation and scale; an object put under a prefab
@@ -253,10 +248,7 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform p) => parent = p;
-
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
 
 		/// <summary>Turns by the Euler angles around the object's own axes.</summary>
 		public void Rotate(float x, float y, float z) => lr = lr * Quaternion.Euler(x, y, z);
@@ -272,23 +264,15 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum Wait { Frame, Fixed, EndOfFrame, Seconds, Nested, Async }
+		internal enum Wait { Frame, Fixed, EndOfFrame, Nested }
 
 		internal IEnumerator routine;
 		internal MonoBehaviour owner;
 		internal bool done, stopped;
 		internal Wait wait;
 		internal int yieldFrame;
-		internal float resumeTime;
-		internal AsyncOperation operation;
 		internal readonly List<Coroutine> waiters = new List<Coroutine>();
 	}
 }

@@ -7,8 +7,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
 	}
@@ -24,11 +22,9 @@ namespace UnityEngine
 		{
 			hitInfo = new RaycastHit();
 			Bounds b = bounds;
-			if (b.Contains(ray.origin) || !Ray.IntersectBox(ray.origin, ray.direction, b.min, b.max, 3, out float enter, out int axis) || enter > maxDistance)
+			if (b.Contains(ray.origin) || !Ray.IntersectBox(ray.origin, ray.direction, b.min, b.max, 3, out float enter) || enter > maxDistance)
 				return false;
-			var normal = Vector3.zero;
-			normal[axis] = ray.direction[axis] > 0 ? -1 : 1;
-			hitInfo = new RaycastHit { collider = this, distance = enter, point = ray.GetPoint(enter), normal = normal };
+			hitInfo = new RaycastHit { collider = this, distance = enter };
 			return true;
 		}
 	}

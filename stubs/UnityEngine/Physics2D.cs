@@ -31,7 +31,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		[field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
+		[field: SerializeField] public Vector2 size { get; set; } = new Vector2(1, 1);
 
 		/// <summary>Axis-aligned: rotation is left out, the scale's sign too.</summary>
 		public override Bounds bounds
@@ -65,12 +65,8 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public float fraction { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
@@ -78,10 +74,7 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Rigidbody2D rigidbody => collider.attachedRigidbody;
 		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Vector2 relativeVelocity { get; internal set; }
 	}
 
 	public static class Physics2D
@@ -132,15 +125,8 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				var grow = new Vector3(radius, radius, 0);
 				Vector3 min = b.min - grow, max = b.max + grow;
-				if (!Ray.IntersectBox(origin, dir, min, max, 2, out float enter, out int axis) || enter > distance) continue;
-				if (best.collider != null && enter >= best.distance) continue;
-				Vector3 normal = axis < 0 ? -dir : Vector3.zero;
-				if (axis >= 0) normal[axis] = dir[axis] > 0 ? -1 : 1;
-				best = new RaycastHit2D
-				{
-					collider = c, distance = enter, point = (Vector3)origin + dir * enter, normal = normal,
-					fraction = float.IsInfinity(distance) ? 0 : enter / distance
-				};
+				if (!Ray.IntersectBox(origin, dir, min, max, 2, out float enter) || enter > distance) continue;
+				if (best.collider == null || enter < best.distance) best = new RaycastHit2D { collider = c, distance = enter };
 			}
 			return best;
 		}
@@ -157,7 +143,7 @@ namespace UnityEngine
 			var colliders = Colliders().ToList();
 			var bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
 			var touching = new HashSet<(Collider2D, Collider2D)>();
-			var hits = new List<(Collider2D self, Collider2D other, Vector2 velocity)>();
+			var hits = new List<(Collider2D self, Collider2D other)>();
 			foreach (var body in Engine.ActiveComponents().OfType<Rigidbody2D>().ToArray())
 			{
 				if (body.destroyed) continue;
@@ -181,18 +167,18 @@ namespace UnityEngine
 							body.transform.position += back;
 							Vector2 v = body.velocity;
 							if (axis == 0) v.x = 0; else v.y = 0;
-							hits.Add((self, other, body.velocity));
+							hits.Add((self, other));
 							body.velocity = v;
 							touching.Add(Pair(self, other));
 						}
 				}
 			}
-			foreach (var (self, other, velocity) in hits)
+			foreach (var (self, other) in hits)
 			{
 				if (contacts.Contains(Pair(self, other)) || self.destroyed || other.destroyed) continue;
 				contacts.Add(Pair(self, other));
-				self.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = other, relativeVelocity = velocity });
-				other.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = self, relativeVelocity = -velocity });
+				self.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = other });
+				other.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = self });
 			}
 			contacts = touching;
 

@@ -129,12 +129,12 @@ public static class Program
 
 	/// <summary>
 	/// What stands within 250 units of the player: enemies, props, chests, the winger, moving
-	/// platforms and projectiles.
+	/// platforms, spikes and projectiles.
 	/// </summary>
 	static IEnumerable<string> Seen(Vector3 center)
 	{
 		var things = UnityEngine.Object.FindObjectsOfType<Component>().Where(c =>
-			(c is Entity && !(c is Player)) || c is Treasure || c is Winger || c is MovingPlatform || c is WallFace || c is Projectile);
+			(c is Entity && !(c is Player)) || c is Treasure || c is Winger || c is MovingPlatform || c is WallFace || c is Projectile || c is Spike);
 		foreach (var thing in things)
 		{
 			if (Vector3.Distance(thing.transform.position, center) > 250)

@@ -168,6 +168,9 @@ public static class Scenes
 		Treasure(root, "Double Jump", 0, 170, Top(1));
 		Treasure(root, "Sword LV2", 50, 170, Top(3));
 		WallFace(root, effect, false, 180, Top(3) + 60, -1);
+		var spike = Node("Spike", root, -170, Top(4) + 4);
+		Box(spike, 30, 8, true);
+		spike.AddComponent<Spike>();
 		var moving = Node("MovingPlatform", root, 160, Top(1) + 100);
 		Box(moving, 60, 10);
 		var platform = moving.AddComponent<MovingPlatform>();

@@ -65,6 +65,7 @@ namespace GameJolt.API
 		{
 			var user = Manager.Instance != null ? Manager.Instance.CurrentUser : null;
 			if (user != null) Posted.Add(new Objects.Score { Value = value, Text = text, TableID = tableID, UserName = user.Name });
+			Debug.Log(user != null ? "Game Jolt: score " + text + " kept for " + user.Name : "Game Jolt: no user signed in, score not kept");
 			callback?.Invoke(user != null);
 		}
 	}

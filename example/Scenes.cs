@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Scenes
 {
-	public const float SectionHalfWidth = 200;
+	const float SectionHalfWidth = 200;
 
 	public static void Register()
 	{
@@ -144,7 +144,7 @@ public static class Scenes
 	/// <summary>
 	/// The top of a section's platform k, in the section's own units.
 	/// </summary>
-	public static float Top(int k)
+	static float Top(int k)
 	{
 		return 10 + 100 * k;
 	}

@@ -20,7 +20,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<(Object target, float time)> destroys = new List<(Object, float)>();
 		static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
-		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string), (MethodInfo method, bool takesArgument)> messages = new Dictionary<(Type, string), (MethodInfo, bool)>();
 		static bool deferring;
 		static float fixedClock;
 		internal static bool inFixedStep;
@@ -159,17 +159,18 @@ namespace UnityEngine
 		internal static object Send(Component c, string message, object arg = null)
 		{
 			var type = c.GetType();
-			if (!messages.TryGetValue((type, message), out var method))
+			if (!messages.TryGetValue((type, message), out var found))
 			{
+				MethodInfo method = null;
 				for (var t = type; t != null && method == null && t != typeof(Component); t = t.BaseType)
 					method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 						.FirstOrDefault(m => m.Name == message && m.GetParameters().Length <= 1);
-				messages[(type, message)] = method;
+				messages[(type, message)] = found = (method, method != null && method.GetParameters().Length == 1);
 			}
-			if (method == null) return null;
+			if (found.method == null) return null;
 			try
 			{
-				return method.Invoke(c, method.GetParameters().Length == 1 ? new[] { arg } : null);
+				return found.method.Invoke(c, found.takesArgument ? new[] { arg } : null);
 			}
 			catch (TargetInvocationException e)
 			{

@@ -108,16 +108,7 @@ public class ViewTests : EngineTest
 			a.AddState("TransitioningViewClosed", Clip("Out", 0.5f, "OnAnimationCompleted"));
 			go.AddComponent<AnimatorViewTransition>().animator = a;
 		});
-		vc.Show();
-		Engine.Step(20);
-		Assert.True(vc.viewState == ViewState.Transitioning && vc.isLocked);
-		Engine.Step(15);
-		Assert.Equal(ViewState.Ready, vc.viewState);
-		vc.Close();
-		Engine.Step(20);
-		Assert.True(vc.viewState == ViewState.Transitioning && panel.activeSelf);
-		Engine.Step(15);
-		Assert.True(vc.viewState == ViewState.Closed && !panel.activeSelf);
+		HeldThroughHalfSecondClips(vc, panel);
 	}
 
 	[Fact]
@@ -129,6 +120,12 @@ public class ViewTests : EngineTest
 			t.viewReadyClip = Clip("In", 0.5f); t.viewClosedClip = Clip("Out", 0.5f);
 			t.viewAnimation.AddClip(t.viewReadyClip, "In"); t.viewAnimation.AddClip(t.viewClosedClip, "Out");
 		});
+		HeldThroughHalfSecondClips(vc, panel);
+	}
+
+	/// <summary>Show and Close each keep the view Transitioning (and locked, and on) for their 0.5 s clip.</summary>
+	static void HeldThroughHalfSecondClips(ViewController vc, GameObject panel)
+	{
 		vc.Show();
 		Engine.Step(20);
 		Assert.True(vc.viewState == ViewState.Transitioning && vc.isLocked);

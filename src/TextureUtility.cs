@@ -23,7 +23,7 @@ public static class TextureUtility
         byte[] textureData = new byte[dataLength - textureDataStartIndex - metaDataLength];
         Buffer.BlockCopy(dataBytes, textureDataStartIndex + metaDataLength, textureData, 0, dataLength - textureDataStartIndex - metaDataLength);
 
-        Texture2D pvrTexture = new Texture2D(textureWidth, textureHeight, textureFormat, mipmap, linear);
+        Texture2D pvrTexture = new Texture2D(textureHeight, textureWidth, textureFormat, mipmap, linear);
         // The byte count must match the format, size and mipmap setting.
         pvrTexture.LoadRawTextureData(textureData);
         pvrTexture.Apply();

@@ -7,12 +7,11 @@ public static class TransformUtility
 	// Sine-based approach came from: http://answers.unity3d.com/answers/1205615/view.html
 	public static IEnumerator SineMoveTowards(Transform target, Vector3 to, float duration, float period, float amplitude, bool local = true)
 	{
-		// Advances x linearly by the distance to `to` over duration while y follows a sine offset.
-		// Period 1 is one half-wave, so y is back at the start height at the end. Example:
-		// amplitude 2 peaks 2 units up halfway.
+		// Moves in a straight line to `to` over duration while y follows a sine offset on top.
+		// Period 1 is one half-wave, so y is back on the line at the end. Example:
+		// amplitude 2 peaks 2 units above the line halfway.
 		float elapsed = 0;
 		Vector3 from = local ? target.localPosition : target.position;
-		float distance = Vector3.Distance(from, to);
 
 		while (elapsed < duration)
 		{
@@ -26,9 +25,8 @@ public static class TransformUtility
 		
 			float normalizedElapsed = elapsed / duration;
 
-			Vector3 targetPosition = new Vector3();
-			targetPosition.x = from.x + (distance * normalizedElapsed);
-			targetPosition.y = from.y + Mathf.Sin(Mathf.PI * period * normalizedElapsed) * amplitude;
+			Vector3 targetPosition = Vector3.Lerp(from, to, normalizedElapsed);
+			targetPosition.y += Mathf.Sin(Mathf.PI * period * normalizedElapsed) * amplitude;
 			
 			if (local)
 			{

@@ -169,14 +169,15 @@ public class HelperTests : EngineTest
 	[Fact]
 	public void PvrTextureTakesItsSizeAndTheDataAfterTheMetadata()
 	{
-		var file = new byte[52 + 3 + 64];
-		BitConverter.GetBytes(16).CopyTo(file, 24);
+		var file = new byte[52 + 3 + 8 * 4 * 4];
+		BitConverter.GetBytes(4).CopyTo(file, 24);
 		BitConverter.GetBytes(8).CopyTo(file, 28);
 		BitConverter.GetBytes(3).CopyTo(file, 48);
 		for (int i = 52; i < file.Length; i++) file[i] = (byte)i;
-		var texture = TextureUtility.LoadPVRTexture(file);
-		Assert.Equal((16, 8), (texture.width, texture.height));
+		var texture = TextureUtility.LoadPVRTexture(file, TextureFormat.RGBA32);
+		Assert.Equal((8, 4), (texture.width, texture.height));
 		Assert.Equal(file.Skip(55).ToArray(), texture.GetRawTextureData());
+		Assert.Equal(new Color32(107, 108, 109, 110), (Color32)texture.GetPixel(5, 1));
 		Assert.False(TextureUtility.IsInvalidWWWTexture(texture));
 		Assert.False(WWWHelper.IsInvalidTexture(texture));
 		Assert.True(TextureUtility.IsInvalidWWWTexture(new Texture2D(8, 8)));
@@ -260,12 +261,13 @@ public class HelperTests : EngineTest
 			fade = new GameObject("Fade").AddComponent<MeshRenderer>();
 			fade.material = new Material(new Shader("Blend", "_MainTex", "_Texture2", "_Blend")) { mainTexture = first };
 			mover = new GameObject("Mover").transform;
+			mover.localPosition = new Vector3(10, 0, 5);
 			shaker = new GameObject("Shaker").transform;
 			shaker.position = new Vector3(1, 2, 3);
 			runner = new GameObject("Runner").AddComponent<Runner>();
 		});
 		runner.StartCoroutine(RendererHelper.Crossfade(fade, second, 0.5f));
-		runner.StartCoroutine(TransformUtility.SineMoveTowards(mover, new Vector3(4, 0, 0), 1, 2, 2));
+		runner.StartCoroutine(TransformUtility.SineMoveTowards(mover, new Vector3(6, 4, 5), 1, 2, 2));
 		shaker.shakeTimeBased(0.5f, new Vector3(1, 1, 0));
 		colour.SetColor(Color.red);
 		Assert.Equal(Enumerable.Repeat(Color.red, 3), colour.meshFilter.mesh.colors);
@@ -273,14 +275,14 @@ public class HelperTests : EngineTest
 		Assert.Equal(0.5f, fade.material.GetFloat("_Blend"), 4);
 		Assert.NotEqual(new Vector3(1, 2, 3), shaker.position);
 		Assert.Equal(3, shaker.position.z);
-		Near(new Vector3(1, 2, 0), mover.localPosition);
+		Near(new Vector3(9, 3, 5), mover.localPosition);
 		Engine.Step(15);
 		Assert.Equal(45, spin.localEulerAngles.z, 3);
 		Assert.Equal(0.25f, scroll.material.mainTextureOffset.x, 4);
 		Assert.Equal(new[] { 0f, 2, 0, 4 }, new[] { "_ClipRectLeft", "_ClipRectRight", "_ClipRectBottom", "_ClipRectTop" }.Select(clipped.material.GetFloat));
 		Engine.Step(40);
 		Assert.Equal((second, first, 0f), (fade.material.mainTexture, fade.material.GetTexture("_Texture2"), fade.material.GetFloat("_Blend")));
-		Near(new Vector3(4, 0, 0), mover.localPosition);
+		Near(new Vector3(6, 4, 5), mover.localPosition);
 		Assert.Equal(new Vector3(1, 2, 3), shaker.position);
 		var text = new GameObject("Text").AddComponent<Text>();
 		text.resizeTextForBestFit = true;

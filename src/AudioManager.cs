@@ -281,7 +281,10 @@ public class AudioManager : Singleton<AudioManager>
 		if (Singleton<AudioManager>.instance == null)
 			return;
 		
-		Singleton<AudioManager>.instance.currentMusicSource.mute = isMute;
+		foreach (AudioSource musicSource in Singleton<AudioManager>.instance.musicSources)
+		{
+			musicSource.mute = isMute;
+		}
 	}
 
 	public static bool IsSoundMute()

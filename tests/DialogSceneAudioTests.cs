@@ -182,6 +182,7 @@ public class DialogSceneAudioTests : EngineTest
 		Resources.UnloadAsset(s1);
 		AudioManager.PlaySound("s1");
 		Assert.Same(s1, am.soundSource.oneShotsPlayed[1]);
+		AudioManager.ToggleMusic(true);
 		Application.LoadLevel(1);
 		Engine.Step(2);
 		Assert.True(copy == null && AudioManager.instance == am && am != null);
@@ -190,13 +191,15 @@ public class DialogSceneAudioTests : EngineTest
 		Engine.Step(29);
 		Assert.Equal(0.5f, a.volume, 0.03f);
 		Assert.Equal(0.5f, b.volume, 0.03f);
-		Assert.True(a.isPlaying && b.isPlaying && b.clip.name == "m2");
+		Assert.True(a.isPlaying && b.isPlaying && b.clip.name == "m2" && AudioManager.IsMusicMute());
 		AudioManager.CrossFadeMusic("m1");
 		Engine.Step(40);
 		Assert.False(a.isPlaying || a.clip != null);
 		Assert.Equal(new[] { 1f, 1f }, new[] { a.volume, b.volume });
 		Assert.Same(b, am.currentMusicSource);
 		Assert.Equal("m2", b.clip.name);
+		AudioManager.ToggleMusic(false);
+		Assert.False(a.mute || b.mute);
 	}
 
 	[Fact]

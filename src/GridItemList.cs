@@ -215,6 +215,44 @@ public class GridItemList : ItemList
 
     public override void InsertAt(Vector3 insertScreenPosition, Transform itemTransform)
     {
+        IListItem listItem = itemTransform.GetComponent(typeof(IListItem)) as IListItem;
 
+        if (listItem != null)
+        {
+            int insertIndex = 0;
+
+            if (this.listItems.Count > 0)
+            {
+                // Works ArrangeItems backwards: the drop point in the container's local space gives
+                // the grid cell under it, and a cell past the last item gives Count.
+                Vector3 insertWorldPosition = this.scrollingController.scrollAreaCamera.ScreenToWorldPoint(insertScreenPosition);
+                Vector3 localPosition = this.itemsContainer.InverseTransformPoint(insertWorldPosition);
+                Vector2 standardListItemSize = this.GetStandardListItemSize();
+                float columnPitch = standardListItemSize.x + this.itemsGapHorizonatal;
+                float rowPitch = standardListItemSize.y + this.itemsGapVertical;
+                float marginX = -(this.contentAreaSize / 2.0f) + standardListItemSize.x / 2.0f;
+                float marginY = -(this.contentAreaSize / 2.0f) + standardListItemSize.y / 2.0f;
+                int mult = this.reversePositioningDirection ? -1 : 1;
+
+                if (this.orientation == ListItemsOrientation.Horizontal)
+                {
+                    float gridOriginOffsetY = this.contentAreaSize / 2.0f - (rowPitch * this.columnsOrRowsCount - this.itemsGapVertical) / 2.0f;
+                    int column = Mathf.RoundToInt((localPosition.x * mult + this.scrollAmount - marginX) / columnPitch);
+                    int row = Mathf.Clamp(Mathf.RoundToInt((-marginY - gridOriginOffsetY - localPosition.y) / rowPitch), 0, this.columnsOrRowsCount - 1);
+                    insertIndex = column * this.columnsOrRowsCount + row;
+                }
+                else if (this.orientation == ListItemsOrientation.Vertical)
+                {
+                    float gridOriginOffsetX = this.contentAreaSize / 2.0f - (columnPitch * this.columnsOrRowsCount - this.itemsGapHorizonatal) / 2.0f;
+                    int column = Mathf.Clamp(Mathf.RoundToInt((localPosition.x - marginX - gridOriginOffsetX) / columnPitch), 0, this.columnsOrRowsCount - 1);
+                    int row = Mathf.RoundToInt((localPosition.y * mult + this.scrollAmount - marginY) / rowPitch);
+                    insertIndex = row * this.columnsOrRowsCount + column;
+                }
+
+                insertIndex = Mathf.Clamp(insertIndex, 0, this.listItems.Count);
+            }
+
+            this.InsertAt(insertIndex, listItem);
+        }
     }
 }

@@ -111,6 +111,12 @@ public class ItemListTests : EngineTest
 		grid.columnWidth = 2;
 		grid.columnsOrRowsCount = 2;
 		Check(grid, 0, 5);
+		var dropped = NewItem(8);
+		grid.InsertAt(new Vector3(320 + 96, 480 - 96), dropped.transform);
+		Assert.Equal(5, grid.IndexOf(dropped.transform));
+		var last = NewItem(9);
+		grid.InsertAt(new Vector3(320 + 96 * 9, 480 + 96), last.transform);
+		Assert.Equal(9, grid.IndexOf(last.transform));
 	}
 
 	/// <summary>With quick slide snap a short drag past the threshold snaps to the next item; a shorter one goes back.</summary>

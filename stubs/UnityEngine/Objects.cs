@@ -249,6 +249,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
+		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
 
 		/// <summary>Turns by the Euler angles around the object's own axes.</summary>
 		public void Rotate(float x, float y, float z) => lr = lr * Quaternion.Euler(x, y, z);

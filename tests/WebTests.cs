@@ -45,14 +45,22 @@ public class WebTests : EngineTest, IDisposable
 		});
 	}
 
-	void Answer(HttpListenerContext context)
+	async Task Answer(HttpListenerContext context)
 	{
 		Interlocked.Increment(ref hits);
 		string path = context.Request.Url.AbsolutePath, body = new StreamReader(context.Request.InputStream).ReadToEnd();
 		if (path == "/slow") Thread.Sleep(300);
+		if (path == "/parts")
+		{
+			context.Response.ContentLength64 = 8;
+			context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("abcd"));
+			context.Response.OutputStream.Flush();
+			await Task.Delay(400);
+		}
 		if (path == "/dated") context.Response.AddHeader("Last-Modified", "Tue, 15 Nov 1994 08:12:31 GMT");
 		string reply = path == "/denied" ? "{\"success\":false,\"data\":\"denied\"}"
 			: path == "/text" ? "plain text"
+			: path == "/parts" ? "efgh"
 			: "{\"success\":true,\"data\":{\"method\":\"" + context.Request.HttpMethod + "\",\"body\":\"" + body + "\"}}";
 		var bytes = Encoding.UTF8.GetBytes(reply);
 		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -119,6 +127,17 @@ public class WebTests : EngineTest, IDisposable
 		Assert.False(handler.IsProcessing());
 		for (int i = 0; i < 100; i++, Thread.Sleep(4)) Engine.Step();
 		Assert.Single(calls);
+	}
+
+	[Fact]
+	public void DownloadProgressCountsTheBytesReceived()
+	{
+		var handler = new WebRequestHandler(root + "parts", true);
+		var calls = new List<string>();
+		var seen = new List<float>();
+		Run(handler.Start(null, calls.Add, calls.Add), () => { seen.Add(handler.GetDownloadProgress()); return calls.Count == 1; });
+		Assert.Contains(0.5f, seen);
+		Assert.Equal(new[] { "abcdefgh" }, calls);
 	}
 
 	[Fact]

@@ -1,10 +1,12 @@
 // Stand-in for the game engine's web requests (UnityEngine.WWW, WWWForm): real HTTP through the
 // framework's HttpClient, GET or a POST of the form's fields, finished in the background while the
-// frames run.
+// frames run; progress counts the body's bytes as they arrive.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -25,6 +27,7 @@ namespace UnityEngine
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		readonly Task request;
 		volatile bool sent;
+		volatile float received;
 		string body = "", failure;
 		Dictionary<string, string> headers;
 
@@ -42,11 +45,20 @@ namespace UnityEngine
 			{
 				var message = new HttpRequestMessage(form != null ? HttpMethod.Post : HttpMethod.Get, url);
 				if (form != null) message.Content = new FormUrlEncodedContent(form.fields);
-				using var response = await client.SendAsync(message, cancel.Token);
+				using var response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancel.Token);
 				sent = true;
 				headers = response.Headers.Concat(response.Content.Headers)
 					.ToDictionary(h => h.Key.ToUpperInvariant(), h => string.Join(", ", h.Value));
-				body = await response.Content.ReadAsStringAsync(cancel.Token);
+				// The body is read in pieces so progress can count the bytes against Content-Length.
+				using var stream = await response.Content.ReadAsStreamAsync(cancel.Token);
+				var data = new MemoryStream();
+				var buffer = new byte[8192];
+				for (int n; (n = await stream.ReadAsync(buffer, cancel.Token)) > 0;)
+				{
+					data.Write(buffer, 0, n);
+					if (response.Content.Headers.ContentLength > 0) received = (float)data.Length / response.Content.Headers.ContentLength.Value;
+				}
+				body = Encoding.UTF8.GetString(data.ToArray());
 				if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
 			catch (Exception e)
@@ -61,7 +73,7 @@ namespace UnityEngine
 		public string error => isDone ? failure : null;
 		/// <summary>Header names in upper case, as the engine gives them.</summary>
 		public Dictionary<string, string> responseHeaders => isDone && headers != null ? headers : new Dictionary<string, string>();
-		public float progress => isDone ? 1 : 0;
+		public float progress => isDone ? 1 : received;
 		public float uploadProgress => sent || isDone ? 1 : 0;
 
 		public void Dispose() => cancel.Cancel();

@@ -44,6 +44,11 @@ public class EntityController : MonoBehaviour
 	{
 		float deltaTime = GameTime.deltaTime;
 
+		// A negative x scale turns the entity to face left, keeping its size.
+		Vector3 scale = transform.localScale;
+		scale.x = Mathf.Abs(scale.x) * (int)faceDirection;
+		transform.localScale = scale;
+
 		velocity.y += gravity * deltaTime;
 		velocity.x -= velocity.x * Mathf.Clamp01(drag * deltaTime);
 

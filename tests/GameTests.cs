@@ -177,7 +177,7 @@ public class GameTests : EngineTest
 		Keys(3, KeyCode.LeftArrow);
 		Keys(1, KeyCode.LeftControl);
 		var shot = Find<Projectile>();
-		Assert.True(shot.velocity.x < 0 && shot.owner == P.transform);
+		Assert.True(shot.velocity.x < 0 && shot.owner == P.transform && shot.transform.position.x < P.transform.position.x);
 		for (int i = 0; i < 20 && lava.hp == 2; i++) Keys(1);
 		Assert.Equal(1, lava.hp);
 		Assert.True(lava.GetComponent<Rigidbody2D>().velocity.x < 0);

@@ -51,12 +51,13 @@ namespace UnityEngine
 					.ToDictionary(h => h.Key.ToUpperInvariant(), h => string.Join(", ", h.Value));
 				// The body is read in pieces so progress can count the bytes against Content-Length.
 				using var stream = await response.Content.ReadAsStreamAsync(cancel.Token);
+				long? length = response.Content.Headers.ContentLength;
 				var data = new MemoryStream();
 				var buffer = new byte[8192];
 				for (int n; (n = await stream.ReadAsync(buffer, cancel.Token)) > 0;)
 				{
 					data.Write(buffer, 0, n);
-					if (response.Content.Headers.ContentLength > 0) received = (float)data.Length / response.Content.Headers.ContentLength.Value;
+					if (length > 0) received = (float)data.Length / length.Value;
 				}
 				body = Encoding.UTF8.GetString(data.ToArray());
 				if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;

@@ -9,9 +9,15 @@ public class AnimatorTransitionObject : TransitionObject
 
     private void OnAnimationCompleted()
     {
-        // Nothing here clears this flag, so once set it stays true.
+        // Set until the next start clears it.
         isAnimationCompleted = true;
         OnTransitionCompletedEvent(this);
+    }
+
+    public override void StartTransition()
+    {
+        isAnimationCompleted = false;
+        base.StartTransition();
     }
 
     public override bool IsTransitionCompleted()

@@ -177,8 +177,11 @@ public class ObjectPlacementController : MonoBehaviour
 			break;
 		case VerticalAlignment.Stretch:
 			targetPosition.y = (screenTopRightWorldPoint.y + screenBottomLeftWorldPoint.y) / 2;
+			targetPosition.y += margin.bottom / 2;
+			targetPosition.y -= margin.top / 2;
 			
 			targetVerticalScale = (screenTopRightWorldPoint.y - screenBottomLeftWorldPoint.y) * scalePerMeter;
+			targetVerticalScale -= margin.top + margin.bottom;
 			
 			if (constrainProportions && horizontalAlignment != HorizontalAlignment.Stretch)
 			{

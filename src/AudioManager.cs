@@ -138,11 +138,14 @@ public class AudioManager : Singleton<AudioManager>
 	}
 
 	/// <summary>
-	/// Unlike the other statics this does not check for a missing instance. With no clip playing
-	/// yet it falls back to an immediate PlayMusic.
+	/// Like the other statics it does nothing without an instance. With no clip playing yet it
+	/// falls back to an immediate PlayMusic.
 	/// </summary>
 	public static void CrossFadeMusic(string musicClipName, float duration = 1f)
 	{
+		if (Singleton<AudioManager>.instance == null)
+			return;
+
 		if (Singleton<AudioManager>.instance.currentMusicSource.clip == null)
 		{
 			PlayMusic(musicClipName);

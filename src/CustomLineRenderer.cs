@@ -115,6 +115,8 @@ public class CustomLineRenderer : MonoBehaviour
 			points.Add(new CustomLineVertex());
 		}
 
+		// Cleared first, so the old triangles cannot refer past a shorter vertex array.
+		mesh.Clear();
 		mesh.vertices = new Vector3[points.Count * 2];
 		mesh.normals = new Vector3[points.Count * 2];
 		mesh.colors = new Color[points.Count * 2];

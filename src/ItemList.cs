@@ -488,8 +488,12 @@ public abstract class ItemList : MonoBehaviour
 
     protected virtual void UpdateSnapping()
     {
+        // With snapping off nothing ends a snap, so the flag a drag set is cleared here.
         if(!snapToNearestItem)
+        {
+            isSnapping = false;
             return;
+        }
 
         if(listItems.Count == 0)
             return;

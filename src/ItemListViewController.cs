@@ -101,11 +101,12 @@ public class ItemListViewController : MonoBehaviour
             // Raycasting item again?
             if(Physics.Raycast(ray, out hit, Mathf.Infinity) &&
                hit.transform == clickedListItem.itemTransform)
-            {
                 SelectItem(clickedListItem);
-                clickedListItem.isPressed = false;
-                clickedListItem = null;
-            }
+
+            // A release away from the item ends the click too, so a later release over it selects
+            // nothing.
+            clickedListItem.isPressed = false;
+            clickedListItem = null;
         }
     }
 

@@ -177,9 +177,9 @@ public class PlayerController : EntityController {
 
 		//爬墙下滑时减速
 		if(isSlidingWall && velocity.y < 0) {
-			// Removes a share of the falling speed in proportion to wallDrag each frame. Upward
-			// motion is never slowed here.
-			velocity.y -= velocity.y * wallDrag * GameTime.deltaTime;
+			// Removes a share of the falling speed in proportion to wallDrag each frame, at most all
+			// of it, so the fall never turns upward. Upward motion is never slowed here.
+			velocity.y -= velocity.y * Mathf.Clamp01(wallDrag * GameTime.deltaTime);
 			SpawnWallDust();
 		}
 

@@ -80,7 +80,8 @@ public class SceneManager : Singleton<SceneManager>
 	public static void GoToPreviousScene()
 	{
 		string previousSceneName = GetPreviousSceneName();
-		if(previousSceneName != null)
+		// Like GoToScene, ignored while a transition runs, so the history keeps the current scene.
+		if(previousSceneName != null && !IsTransitioning())
 		{
 			// With history [A,B,C], C is removed and B loaded; B already ends the list, so it is
 			// not added again.

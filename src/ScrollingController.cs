@@ -337,7 +337,9 @@ public class ScrollingController : MonoBehaviour
         if(isDragging)
             scrollAmount += dragPositionDelta * dragSpeed;
 
-        previousDragPosition = dragPosition;
+        // Until the drag starts, the delta is measured from the press, so slow moves add up.
+        if(isDragging)
+            previousDragPosition = dragPosition;
         previousDragTime = Time.time;
     }
 

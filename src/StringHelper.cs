@@ -287,19 +287,20 @@ public static class StringHelper
         
         if (currentNumberOfLines > maxLines && appendEllipsisWhenOverflow)
         {
-            // With no newline found the index is -1, so the last line starts at 0.
+            // The break that a cut source line leaves at the end is trimmed, so the last shown line
+            // gets the ellipsis. With no newline found the index is -1, so the last line starts at 0.
+            result = result.TrimEnd();
             int lastNewLineCharacterIndex = result.LastIndexOf(Environment.NewLine);
-            int lastLineStartIndex = lastNewLineCharacterIndex + 1;
+            int lastLineStartIndex = lastNewLineCharacterIndex < 0 ? 0 : lastNewLineCharacterIndex + Environment.NewLine.Length;
 
             if (lastLineStartIndex < result.Length - 1)
             {
                 string lastLine = result.Substring(lastLineStartIndex, result.Length - lastLineStartIndex).Trim();
-                float lastLineLength = MeasureTextMeshWidth(textMesh, meshRenderer, lastLine);
                 float ellipsisLength = MeasureTextMeshWidth(textMesh, meshRenderer, Ellipsis);
 
-                // An ellipsis is added only when the last line plus the ellipsis is wider than
-                // maxLineWidth.
-                if (lastLine.Length > 0 && lastLineLength + ellipsisLength > maxLineWidth)
+                // The ellipsis follows the longest prefix of the last line that fits beside it,
+                // the whole line when it does.
+                if (lastLine.Length > 0)
                 {
                     int checkLength = lastLine.Length - 1;
                     string substringToCheck = null;

@@ -10,8 +10,8 @@ public class ToggleButtonColorModifier : MonoBehaviour
 	
 	void OnEnable()
 	{
-		// Removing before adding keeps a repeated enable from subscribing the handler twice. This
-		// runs before Start, so toggleButton has to be assigned in the inspector.
+		// Removing before adding keeps a repeated enable from subscribing the handler twice. Awake
+		// runs first, so toggleButton may also come from the GetComponent fallback.
 		toggleButton.ButtonSelectedStateChangedEvent -= OnSelected;
 		toggleButton.ButtonSelectedStateChangedEvent += OnSelected;
 	}
@@ -23,7 +23,7 @@ public class ToggleButtonColorModifier : MonoBehaviour
 	
 	
 	// Use this for initialization
-	void Start()
+	void Awake()
 	{
 		if (targetRenderer == null)
 		{

@@ -97,6 +97,7 @@ public class DialogSceneAudioTests : EngineTest
 		Assert.True(SceneManager.IsTransitioning());
 		Assert.Equal(0.5f, img.color.a, 0.02f);
 		SceneManager.GoToScene("SmC");
+		SceneManager.GoToPreviousScene();
 		Engine.Step(20);
 		Assert.Equal("SmB", Application.loadedLevelName);
 		Assert.Equal(2, builtB);
@@ -138,6 +139,7 @@ public class DialogSceneAudioTests : EngineTest
 	{
 		AudioManager am = null; Button button = null; GameObject chime = null;
 		var click = AudioClip.Create("click", 100, 1, 44100, false);
+		AudioManager.CrossFadeMusic("m1");
 		LoadScene(() => {
 			am = Audio();
 			var bg = new GameObject("Bg").AddComponent<BackgroundMusicController>(); bg.musicClipName = "m1"; bg.crossFade = false;

@@ -156,6 +156,7 @@ public class GameTests : EngineTest
 	public void WallSlideSlowsTheFallAndAWallJumpPushesAwayOnlyOnceUnlocked()
 	{
 		StartGame();
+		P.playerController.wallDrag = 300;
 		Place(new Vector3(-186, 250));
 		Keys(1, KeyCode.Space);
 		Keys(30, KeyCode.LeftArrow);

@@ -85,9 +85,17 @@ public class ItemListTests : EngineTest
 		Mouse(1.5f, 0, false);
 		Mouse(-2.5f, 0, true);
 		Mouse(-2.5f, 0, false);
+		Mouse(1.5f, 0, true);
+		Mouse(1.5f, 4, false);
+		Mouse(1.5f, 4, true);
+		Mouse(1.5f, 0, false);
 		Assert.Equal(new[] { "I1True", "I0True" }, selected);
 		Assert.True(At(list, 0).isSelected);
-		Assert.False(At(list, 1).isSelected);
+		Assert.False(At(list, 1).isSelected || At(list, 1).isPressed);
+		Mouse(0, 0, true);
+		Mouse(-1, 0, true);
+		Mouse(-1, 0, false, 10);
+		Assert.False(list.isMoving);
 	}
 
 	/// <summary>Each list sets the scrolling bounds from its content size and snaps a scroll of 2 to the item at 3.</summary>
@@ -207,6 +215,8 @@ public class ItemListTests : EngineTest
 		Assert.Equal(10, mesh.Length);
 		for (int i = 0; i < 5; i++) Near(v[i % 4], (mesh[2 * i] + mesh[2 * i + 1]) / 2);
 		Assert.Equal(1, (mesh[2] - mesh[3]).magnitude, 0.001f);
+		h.boundsOutlineRenderer.lineRenderer.SetVertexCount(3);
+		Assert.Equal(6, h.boundsOutlineRenderer.lineRenderer.GetComponent<MeshFilter>().sharedMesh.vertexCount);
 		Mouse(1, 0.5f, false);
 		Mouse(2, 1, true);
 		Mouse(2, -1.5f, true);

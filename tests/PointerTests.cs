@@ -108,9 +108,7 @@ public class PointerTests : EngineTest
 			Cam();
 			t = Box<ColliderToggleButton>(0, 0, 0, Vector3.one);
 			t.gameObject.AddComponent<MeshRenderer>();
-			var c = t.gameObject.AddComponent<ToggleButtonColorModifier>();
-			c.toggleButton = t;
-			c.selectedColor = Color.red;
+			t.gameObject.AddComponent<ToggleButtonColorModifier>().selectedColor = Color.red;
 			var x = t.gameObject.AddComponent<ToggleButtonTextureModifier>();
 			x.normalTexture = off;
 			x.selectedTexture = on;
@@ -240,6 +238,12 @@ public class PointerTests : EngineTest
 		Engine.Step(120);
 		Assert.Equal(Vector3.zero, sc.scrollVelocity);
 		Assert.InRange(sc.target.position.x, 5, 5.5f);
+		float x = sc.target.position.x;
+		sc.minStartDragPositionDelta = 0.5f;
+		Mouse(0, 0, true);
+		Mouse(0.3f, 0, true);
+		Mouse(0.6f, 0, true);
+		Assert.Equal(x + 0.6f, sc.target.position.x, 0.001f);
 	}
 
 	/// <summary>Momentum is kept only above momentumMagnitudeMin and never on an axis out of bounds.</summary>

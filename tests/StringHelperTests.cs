@@ -34,6 +34,7 @@ public class StringHelperTests : EngineTest
 		Assert.Equal(new[] { "aaa bbb" }, Wrap("aaa bbb ccc ddd", 8, 1, false));
 		Assert.Equal(new[] { "abcde", "fg..." }, Wrap("abcdefghijkl", 5, 2));
 		Assert.Equal(new[] { "aaa bbb", "ccc d..." }, Wrap("aaa bbb\nccc ddd eee", 8, 2));
+		Assert.Equal(new[] { "aaa..." }, Wrap("aaa\nbbb", 8, 1));
 		Assert.Equal("title", mesh.text);
 	}
 }

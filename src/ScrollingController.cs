@@ -334,12 +334,13 @@ public class ScrollingController : MonoBehaviour
                 scrollVelocity *= scrollVelocityBrakeMultiplierWhenDragging;
         }
 
-        if(isDragging)
-            scrollAmount += dragPositionDelta * dragSpeed;
-
         // Until the drag starts, the delta is measured from the press, so slow moves add up.
         if(isDragging)
+        {
+            scrollAmount += dragPositionDelta * dragSpeed;
             previousDragPosition = dragPosition;
+        }
+
         previousDragTime = Time.time;
     }
 

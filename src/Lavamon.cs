@@ -7,7 +7,7 @@ public class Lavamon : Enemy
 	public float damageForce = 10.0f;
 	public float jumpForce = 200.0f;
 	public float attackDistance = 100.0f;
-	float jumpElased;
+	float jumpElapsed;
 	float nextJumpTime;
 
 	Animator animator;
@@ -72,27 +72,27 @@ public class Lavamon : Enemy
 		{
 			// Time is only counted while grounded, so the random 0.5 to 1 s wait starts again
 			// after each landing.
-			jumpElased += Time.fixedDeltaTime;
+			jumpElapsed += Time.fixedDeltaTime;
 		}
 
-		if (jumpElased > nextJumpTime && grounded)
+		if (jumpElapsed > nextJumpTime && grounded)
 		{
-			jumpElased = 0.0f;
+			jumpElapsed = 0.0f;
 			nextJumpTime = Random.Range(0.5f, 1.0f);
 
 
-			var _direction = new Vector3();
+			var direction = new Vector3();
 			// Direction (±2, 5) is normalized before scaling, so every jump has the same strength,
 			// aimed steeply up toward the player.
-			_direction.y = 5;
-			_direction.x = Mathf.Sign(Player.instance.transform.position.x - transform.position.x) * 2.0f;
+			direction.y = 5;
+			direction.x = Mathf.Sign(Player.instance.transform.position.x - transform.position.x) * 2.0f;
 
 			// Turns the sprite to face the player; this assumes the art faces left at positive
 			// scale.
-			transform.localScale = new Vector3(-Mathf.Sign(_direction.x), 1f);
+			transform.localScale = new Vector3(-Mathf.Sign(direction.x), 1f);
 
-			var targetPosition = _direction.normalized * jumpForce;
-			GetComponent<Rigidbody2D>().AddForce(targetPosition, ForceMode2D.Impulse);
+			var jumpImpulse = direction.normalized * jumpForce;
+			GetComponent<Rigidbody2D>().AddForce(jumpImpulse, ForceMode2D.Impulse);
 		}
 	}
 

@@ -4,13 +4,13 @@ public class TimeBasedShakeTweenProperty : ShakeTweenProperty {
     /// <summary>
     /// -1 lies outside the eased range, so the first tick always shakes.
     /// </summary>
-    float _previosEasedTime = -1;
+    float _previousEasedTime = -1;
 
     public TimeBasedShakeTweenProperty(Vector3 shakeMagnitude, GoShakeType shakeType, int frameMod = 1, bool useLocalProperties = false) : base(shakeMagnitude, shakeType, frameMod, useLocalProperties) {}
 
     public override void prepareForUse() {
         // Reset so a reused tween shakes on its first tick again.
-        _previosEasedTime = -1;
+        _previousEasedTime = -1;
         base.prepareForUse();
     }
 
@@ -25,9 +25,9 @@ public class TimeBasedShakeTweenProperty : ShakeTweenProperty {
         // t falls from 1 to 0 over the duration. A tick whose eased value matches the previous
         // one, such as a repeated time, skips the shake step.
         float t = 1 - _easeFunction(totalElapsedTime, 0, 1, _ownerTween.duration);
-        if (Mathf.Approximately(_previosEasedTime, t))
+        if (Mathf.Approximately(_previousEasedTime, t))
             return;
-        _previosEasedTime = t;
+        _previousEasedTime = t;
 
 		base.tick(totalElapsedTime);
     }

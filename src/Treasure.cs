@@ -35,18 +35,18 @@ public class Treasure : MonoBehaviour {
 
     //当玩家触碰到宝箱时显示提示；按上或下购买，成功就删盒子
     void Update() {
-        bool isAvalidated = true;
+        bool isAvailable = true;
         // Triple Jump is offered only after Double Jump, and Sword LV3 only after Sword LV2. Until
         // then the text is hidden and buying is blocked.
         if(key == "Triple Jump" && PlayerPrefs.GetInt("Double Jump", 0) != 1) {
-            isAvalidated = false;
+            isAvailable = false;
         } else if(key == "Sword LV3" && PlayerPrefs.GetInt("Sword LV2", 0) != 1) {
-            isAvalidated = false;
+            isAvailable = false;
         }
-        textPrice.gameObject.SetActive(isAvalidated);
-        textName.gameObject.SetActive(isAvalidated);
+        textPrice.gameObject.SetActive(isAvailable);
+        textName.gameObject.SetActive(isAvailable);
 
-        if (isPlayerEntered && isAvalidated) {
+        if (isPlayerEntered && isAvailable) {
             if (GameInputManager.GetInputDirection(InputDirection.Up) || GameInputManager.GetInputDirection(InputDirection.Down)) {
                 TryPurchase();
             }

@@ -10,9 +10,9 @@ public class Winger : MonoBehaviour {
 	void Start() {
         // Example: y = 1000 gives floor(1000 / 800) * 800 = 800 and a target of 800 + 3200 + 800 -
         // 32 = 4768. Negative y clamps to 0, giving 3968.
-        float levelBottom = Mathf.Floor(transform.position.y / 800) * 800;
+        float levelBottom = Mathf.Floor(transform.position.y / GameManager.LevelHeight) * GameManager.LevelHeight;
         levelBottom = Mathf.Max(levelBottom, 0);
-        targetPosition.y = levelBottom + 3200 + 800 - 32;
+        targetPosition.y = levelBottom + 3200 + GameManager.LevelHeight - 32;
 
         // Hidden when the target is above bestScore, so it only carries the player to heights
         // already reached.

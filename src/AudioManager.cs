@@ -32,15 +32,15 @@ public class AudioManager : Singleton<AudioManager>
 	{
 		get
 		{
-			if (Singleton<AudioManager>.instance != null)
-				return Singleton<AudioManager>.instance.currentMusicSource.volume;
+			if (instance != null)
+				return instance.currentMusicSource.volume;
 			return 0;
 		}
 		set
 		{
-			if (Singleton<AudioManager>.instance != null)
+			if (instance != null)
 			{
-				foreach (AudioSource musicSource in Singleton<AudioManager>.instance.musicSources)
+				foreach (AudioSource musicSource in instance.musicSources)
 				{
 					musicSource.volume = Mathf.Clamp01(value);
 				}
@@ -52,14 +52,14 @@ public class AudioManager : Singleton<AudioManager>
 	{
 		get
 		{
-			if (Singleton<AudioManager>.instance != null)
-				return Singleton<AudioManager>.instance.soundSource.volume;
+			if (instance != null)
+				return instance.soundSource.volume;
 			return 0;
 		}
 		set
 		{
-			if (Singleton<AudioManager>.instance != null)
-				Singleton<AudioManager>.instance.soundSource.volume = Mathf.Clamp01(value);
+			if (instance != null)
+				instance.soundSource.volume = Mathf.Clamp01(value);
 		}
 	}
 
@@ -79,7 +79,7 @@ public class AudioManager : Singleton<AudioManager>
 	{
 		// Keeps the first instance alive across scenes; a copy placed in a later scene removes
 		// itself before it can play anything.
-		if (Singleton<AudioManager>.instance != null && Singleton<AudioManager>.instance != this)
+		if (instance != null && instance != this)
 		{
 			Destroy(gameObject);
 			return;
@@ -92,7 +92,7 @@ public class AudioManager : Singleton<AudioManager>
 	{
 		// Cached sound clips are dropped on every level load so clips from one scene are not held
 		// in memory by the next.
-		if (this == Singleton<AudioManager>.instance)
+		if (this == instance)
 		{
 			ClearSoundClipsCache();
 		}
@@ -106,13 +106,13 @@ public class AudioManager : Singleton<AudioManager>
 
 	public static void PlayMusic(string musicClipName)
 	{
-		if (Singleton<AudioManager>.instance == null)
+		if (instance == null)
 			return;
 
 		// Asking for the clip already loaded does nothing, so replaying a scene with the same
 		// music does not restart it.
-		if (Singleton<AudioManager>.instance.currentMusicSource.clip != null
-		    && Singleton<AudioManager>.instance.currentMusicSource.clip.name == musicClipName)
+		if (instance.currentMusicSource.clip != null
+		    && instance.currentMusicSource.clip.name == musicClipName)
 			return;
 		
 		AudioClip clip = LoadMusicClip(musicClipName);
@@ -125,16 +125,16 @@ public class AudioManager : Singleton<AudioManager>
 		
 		// The previous clip is detached before unloading so the source never holds a reference to
 		// an unloaded asset.
-		if (Singleton<AudioManager>.instance.currentMusicSource.clip != null)
+		if (instance.currentMusicSource.clip != null)
 		{
-			AudioClip oldClip = Singleton<AudioManager>.instance.currentMusicSource.clip;
+			AudioClip oldClip = instance.currentMusicSource.clip;
 			
-			Singleton<AudioManager>.instance.currentMusicSource.clip = null;
+			instance.currentMusicSource.clip = null;
 			Resources.UnloadAsset(oldClip);
 		}
 		
-		Singleton<AudioManager>.instance.currentMusicSource.clip = clip;
-		Singleton<AudioManager>.instance.currentMusicSource.Play();
+		instance.currentMusicSource.clip = clip;
+		instance.currentMusicSource.Play();
 	}
 
 	/// <summary>
@@ -143,19 +143,19 @@ public class AudioManager : Singleton<AudioManager>
 	/// </summary>
 	public static void CrossFadeMusic(string musicClipName, float duration = 1f)
 	{
-		if (Singleton<AudioManager>.instance == null)
+		if (instance == null)
 			return;
 
-		if (Singleton<AudioManager>.instance.currentMusicSource.clip == null)
+		if (instance.currentMusicSource.clip == null)
 		{
 			PlayMusic(musicClipName);
 			return;
 		}
 		
-		if (Singleton<AudioManager>.instance.currentMusicSource.clip.name == musicClipName)
+		if (instance.currentMusicSource.clip.name == musicClipName)
 			return;
 
-		Singleton<AudioManager>.instance.StartCoroutine(Singleton<AudioManager>.instance.CrossFadingMusic(musicClipName, duration));
+		instance.StartCoroutine(instance.CrossFadingMusic(musicClipName, duration));
 	}
 
 	IEnumerator CrossFadingMusic(string musicClipName, float duration)
@@ -207,19 +207,19 @@ public class AudioManager : Singleton<AudioManager>
 		if (string.IsNullOrEmpty(soundClipName))
 			return;
 
-		if (Singleton<AudioManager>.instance != null)
+		if (instance != null)
 		{
 			AudioClip clip = null;
-			Singleton<AudioManager>.instance.soundClipsDictionary.TryGetValue(soundClipName, out clip);
+			instance.soundClipsDictionary.TryGetValue(soundClipName, out clip);
 		
 			// Loaded clips are cached by name until the next level load clears them.
 			if (clip == null)
 			{
-				clip = Resources.Load(Singleton<AudioManager>.instance.soundFileDirectoryInResources + "/" + soundClipName) as AudioClip;
+				clip = Resources.Load(instance.soundFileDirectoryInResources + "/" + soundClipName) as AudioClip;
 				
 				if (clip != null)
 				{
-				    Singleton<AudioManager>.instance.soundClipsDictionary[soundClipName] = clip;
+				    instance.soundClipsDictionary[soundClipName] = clip;
 				}
 				else
 				{
@@ -228,42 +228,42 @@ public class AudioManager : Singleton<AudioManager>
 				}
 			}
 			
-		    Singleton<AudioManager>.instance.soundSource.PlayOneShot(clip);
+		    instance.soundSource.PlayOneShot(clip);
 		}
 	}
 
 	public static void PlaySound(AudioClip clip)
 	{
-		if (Singleton<AudioManager>.instance == null || clip == null)
+		if (instance == null || clip == null)
 			return;
 				
-		Singleton<AudioManager>.instance.soundSource.PlayOneShot(clip);
+		instance.soundSource.PlayOneShot(clip);
 	}
 
 	public static void PlayMusic()
 	{
-		if (Singleton<AudioManager>.instance != null && !Singleton<AudioManager>.instance.currentMusicSource.isPlaying)
-			Singleton<AudioManager>.instance.currentMusicSource.Play();
+		if (instance != null && !instance.currentMusicSource.isPlaying)
+			instance.currentMusicSource.Play();
 	}
 
 	public static void PauseMusic()
 	{
-		if (Singleton<AudioManager>.instance != null)
-			Singleton<AudioManager>.instance.currentMusicSource.Pause();
+		if (instance != null)
+			instance.currentMusicSource.Pause();
 	}
 
 	public static void StopMusic()
 	{
-		if (Singleton<AudioManager>.instance != null)
-			Singleton<AudioManager>.instance.currentMusicSource.Stop();
+		if (instance != null)
+			instance.currentMusicSource.Stop();
 	}
 
 	public static AudioClip LoadMusicClip(string clipName)
 	{
-		if (Singleton<AudioManager>.instance == null)
+		if (instance == null)
 			return null;
 		
-		AudioClip clip = Resources.Load(Singleton<AudioManager>.instance.musicFileDirectoryInResources + "/" + clipName) as AudioClip;
+		AudioClip clip = Resources.Load(instance.musicFileDirectoryInResources + "/" + clipName) as AudioClip;
 		
 		if (clip == null)
 			Debug.LogError("Cannot load the music clip named " + clipName);
@@ -273,18 +273,18 @@ public class AudioManager : Singleton<AudioManager>
 
 	public static void ToggleSound(bool isMute)
 	{
-		if (Singleton<AudioManager>.instance == null)
+		if (instance == null)
 			return;
 		
-		Singleton<AudioManager>.instance.soundSource.mute = isMute;
+		instance.soundSource.mute = isMute;
 	}
 
 	public static void ToggleMusic(bool isMute)
 	{
-		if (Singleton<AudioManager>.instance == null)
+		if (instance == null)
 			return;
 		
-		foreach (AudioSource musicSource in Singleton<AudioManager>.instance.musicSources)
+		foreach (AudioSource musicSource in instance.musicSources)
 		{
 			musicSource.mute = isMute;
 		}
@@ -292,18 +292,18 @@ public class AudioManager : Singleton<AudioManager>
 
 	public static bool IsSoundMute()
 	{
-		if (Singleton<AudioManager>.instance == null)
+		if (instance == null)
 			return false;
 		
-		return Singleton<AudioManager>.instance.soundSource.mute;
+		return instance.soundSource.mute;
 	}
 	
 	public static bool IsMusicMute()
 	{
-		if (Singleton<AudioManager>.instance == null)
+		if (instance == null)
 			return false;
 		
-		return Singleton<AudioManager>.instance.currentMusicSource.mute;
+		return instance.currentMusicSource.mute;
 	}
 
 	#endregion

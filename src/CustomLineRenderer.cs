@@ -141,7 +141,7 @@ public class CustomLineRenderer : MonoBehaviour
 		{
 			// U runs from 0 at the first point to 1 at the last; V is 0 on one edge and 1 on the
 			// other. With one point, U divides by zero.
-			UVs [i * 2] = UVs [i * 2 + 1] = new Vector2((float) i / (float) (points.Count - 1), 0);
+			UVs [i * 2] = UVs [i * 2 + 1] = new Vector2((float) i / (points.Count - 1), 0);
 			UVs [i * 2 + 1].y = 1;
 		}
 
@@ -181,7 +181,7 @@ public class CustomLineRenderer : MonoBehaviour
 		{
 			// Interpolates from start to end by point index, e.g. 5 points give t of 0, 0.25, 0.5,
 			// 0.75, 1.
-			points[i].width = Mathf.Lerp(startWidth, endWidth, (float) i / (float) (points.Count - 1));
+			points[i].width = Mathf.Lerp(startWidth, endWidth, (float) i / (points.Count - 1));
 		}
 	}
 
@@ -189,7 +189,7 @@ public class CustomLineRenderer : MonoBehaviour
 	{
 		for (int i = 0; i < points.Count; ++i)
 		{
-			points[i].color = Color.Lerp(startColor, endColor, (float) i / (float) (points.Count - 1));
+			points[i].color = Color.Lerp(startColor, endColor, (float) i / (points.Count - 1));
 		}
 	}
 }

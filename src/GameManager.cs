@@ -293,7 +293,7 @@ public class GameManager : Singleton<GameManager>
 		
 		position += levelContainer.position;
 
-		var transform = (Transform)Instantiate(template, position, Quaternion.identity);
+		var transform = Instantiate(template, position, Quaternion.identity);
 		transform.parent = levelContainer;
 		levelPool.Add(transform);
 		

@@ -1,5 +1,5 @@
 using UnityEngine;
-using System. Collections;
+using System.Collections;
 using UnityEngine.UI;
 using GameJolt.UI;
 using DG.Tweening;

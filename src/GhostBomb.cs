@@ -50,8 +50,7 @@ public class GhostBomb : Enemy
 		{
 			Player.instance.ApplyDamage(damage);
 			
-			var forceDir = new Vector3();
-			forceDir = (Player.instance.transform.position - transform.position).normalized * damageForce;
+			var forceDir = (Player.instance.transform.position - transform.position).normalized * damageForce;
 			Player.instance.AddForce(forceDir);
 		}
 	}

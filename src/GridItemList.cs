@@ -125,12 +125,12 @@ public class GridItemList : ItemList
             {
                 // The line count rounds up, so 7 items at 3 per line need 3 lines. The size then
                 // drops the trailing gap: 3*(1+1)-1=5 for item 1 and gap 1.
-                int columnsCount = Mathf.CeilToInt((float)this.listItems.Count / (float)this.columnsOrRowsCount);
+                int columnsCount = Mathf.CeilToInt((float)this.listItems.Count / this.columnsOrRowsCount);
                 contentSize = (this.GetStandardListItemSize().x + this.itemsGapHorizonatal) * columnsCount - this.itemsGapHorizonatal;
             }
             else if (this.orientation == ListItemsOrientation.Vertical)
             {
-                int rowsCount = Mathf.CeilToInt((float)this.listItems.Count / (float)this.columnsOrRowsCount);
+                int rowsCount = Mathf.CeilToInt((float)this.listItems.Count / this.columnsOrRowsCount);
                 contentSize = (this.GetStandardListItemSize().y + this.itemsGapVertical) * rowsCount - this.itemsGapVertical;
             }
         }
@@ -177,7 +177,7 @@ public class GridItemList : ItemList
         // Snaps to the start of the first line whose midpoint is at or past scrollAmount. With a
         // pitch of 2, scrollAmount 2.5 passes line 0's midpoint at 1, stops at line 1's midpoint
         // at 3, and snaps to 2.
-        int columnsOrRowsCount = Mathf.CeilToInt((float)this.listItems.Count / (float)this.columnsOrRowsCount);
+        int columnsOrRowsCount = Mathf.CeilToInt((float)this.listItems.Count / this.columnsOrRowsCount);
         for (int i = 0; i < columnsOrRowsCount; i++)
         {
             float itemSize = standardListItemSize + itemGap;

@@ -102,8 +102,7 @@ public class Lavamon : Enemy
 		{
 			Player.instance.ApplyDamage(damage);
 			
-			var forceDir = new Vector3();
-			forceDir = (Player.instance.transform.position - transform.position).normalized * damageForce;
+			var forceDir = (Player.instance.transform.position - transform.position).normalized * damageForce;
 			Player.instance.AddForce(forceDir);
 
 			// apply recoil effect for the lavamon

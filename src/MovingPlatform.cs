@@ -72,7 +72,7 @@ public class MovingPlatform : MonoBehaviour
 
 	void Update()
 	{
-		Vector2 movDirVec = new Vector3();
+		Vector2 movDirVec = new Vector2();
 	
 		if (direction == Direction.Vertical)
 		{
@@ -115,7 +115,7 @@ public class MovingPlatform : MonoBehaviour
 			movDirVec = Vector2.right;
 		}
 
-		Move((Vector3)(movDirVec * movDir * speed * Time.deltaTime));
+		Move(movDirVec * movDir * speed * Time.deltaTime);
 	}
 
 	void Move(Vector3 delta)

@@ -44,7 +44,7 @@ public class ObjectTransformHandle2D : MonoBehaviour
 		// vertices.
 		for(int i = 0; i < 4; i++) 
 		{
-			Collider instance = Instantiate(controlPointPrefab) as Collider;
+			Collider instance = Instantiate(controlPointPrefab);
 			controlPoints.Add(instance);
 			instance.transform.parent = this.transform;
 		}

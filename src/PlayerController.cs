@@ -99,7 +99,7 @@ public class PlayerController : EntityController {
 		//canControl为true，且玩家没受伤，且本场游戏正常的时候玩家可以操作
 		//在此判断游戏中的主要逻辑：玩家左右移动
 		bool control = canControl && !Player.instance.isHurt;
-		if (Singleton<GameManager>.instance.gameState != GameState.Started) {
+		if (GameManager.instance.gameState != GameState.Started) {
 			control = false;
 		}
 
@@ -150,8 +150,6 @@ public class PlayerController : EntityController {
 
 		//玩家跳跃执行的代码判断
 		if(control && GameInputManager.GetButtonDown("Jump") && jumpCount < maxJumpCount) {
-			bool jumped = true;
-
 			SpawnJumpDust();
 			
 			velocity.y = jumpSpeed;
@@ -161,13 +159,11 @@ public class PlayerController : EntityController {
 			if(isSlidingWall) {
 				velocity.x = wallJumpSpeed * -wallSlideDirection;
 			}
-				
-			if(jumped) {
-				jumpTime = Time.time;
-				//跳跃的动画
-				animator.Play("Jump");
-				jumpCount++;
-			}
+
+			jumpTime = Time.time;
+			//跳跃的动画
+			animator.Play("Jump");
+			jumpCount++;
 		}
 
 		//在允许长按的时间内给玩家一个jump的加速度，实现长按效果

@@ -74,9 +74,8 @@ public class Projectile : MonoBehaviour {
 		if(otherComponent != null) {
 			otherComponent.ApplyDamage(damage);
 
-			Vector3 force = new Vector3();
 			// Knockback points along the direction of travel and has length damageForce.
-			force = velocity.normalized * damageForce;
+			Vector3 force = velocity.normalized * damageForce;
 			otherComponent.AddForce(force);
 
 			// killed prevents a second Kill when destroyOnContact already ran it.

@@ -23,7 +23,7 @@ public class SceneManager : Singleton<SceneManager>
 	void Awake()
 	{
 		// A duplicate is destroyed before it can add to the history.
-		if(Singleton<SceneManager>.instance != null && Singleton<SceneManager>.instance != this)
+		if(instance != null && instance != this)
 		{
 			Destroy(gameObject);
 			return;
@@ -36,7 +36,7 @@ public class SceneManager : Singleton<SceneManager>
 	
 	void OnLevelWasLoaded(int level)
 	{
-		if(Singleton<SceneManager>.instance != null && this == Singleton<SceneManager>.instance)
+		if(instance != null && this == instance)
 		{
 			// The new scene starts fully covered, then the transition screen plays its closing
 			// animation.
@@ -62,18 +62,18 @@ public class SceneManager : Singleton<SceneManager>
 			return;
 		}
 		
-		if(Singleton<SceneManager>.instance == null || Singleton<SceneManager>.instance.sceneTransitionController == null) 
+		if(instance == null || instance.sceneTransitionController == null) 
 		{
 			ApplicationLoadLevel(sceneName);
 		}
 		else if(!IsTransitioning())
 		{
-			Singleton<SceneManager>.instance.sceneToTransition = sceneName;
+			instance.sceneToTransition = sceneName;
 			// Loading starts only once the screen is ready; OnTransitionReady unsubscribes, so it
 			// loads once.
-			Singleton<SceneManager>.instance.sceneTransitionController.ViewReadyEvent += 
-				Singleton<SceneManager>.instance.OnTransitionReady;
-			Singleton<SceneManager>.instance.sceneTransitionController.Show();
+			instance.sceneTransitionController.ViewReadyEvent += 
+				instance.OnTransitionReady;
+			instance.sceneTransitionController.Show();
 		}
 	}
 	
@@ -112,10 +112,10 @@ public class SceneManager : Singleton<SceneManager>
 	
 	public static bool IsTransitioning()
 	{
-		if(Singleton<SceneManager>.instance != null && Singleton<SceneManager>.instance.sceneTransitionController != null)
+		if(instance != null && instance.sceneTransitionController != null)
 		{
 			// Anything but Closed counts as transitioning.
-			return Singleton<SceneManager>.instance.sceneTransitionController.viewState != ViewState.Closed;
+			return instance.sceneTransitionController.viewState != ViewState.Closed;
 		}
 		return Application.isLoadingLevel;
 	}
@@ -140,7 +140,7 @@ public class SceneManager : Singleton<SceneManager>
 		// Async loading needs a Pro license; otherwise it falls back to a blocking load.
 		if(Singleton<SceneManager>.instance != null && Singleton<SceneManager>.instance.loadLevelAsync && Application.HasProLicense()) 
 		{
-			Singleton<SceneManager>.instance.StartCoroutine(Singleton<SceneManager>.instance.LoadLevelAsync(sceneName));	
+			instance.StartCoroutine(instance.LoadLevelAsync(sceneName));	
 		}
 		else
 		{

@@ -22,7 +22,7 @@ public class TransformScaleAspectRatioController : MonoBehaviour {
 		{	
 			// At 1920x1080 with 3:4 this is 1.778 / 0.75, about 2.37.
 			return 
-				(float)Screen.width / (float)Screen.height / (aspectRatioWidth / aspectRatioHeight);
+				(float)Screen.width / Screen.height / (aspectRatioWidth / aspectRatioHeight);
 		}
 	}
 }

@@ -4,7 +4,7 @@ using Xunit;
 using Scores = GameJolt.API.Scores;
 
 /// <summary>
-/// The game's jobs G1-G12 through the example's scenes, stepping the engine's frames with keys held.
+/// The game through the example's scenes, stepping the engine's frames with keys held.
 /// </summary>
 public class GameTests : EngineTest
 {
@@ -49,7 +49,7 @@ public class GameTests : EngineTest
 	static bool Played(string clip) => AudioManager.instance.soundSource.oneShotsPlayed.Any(c => c.name == clip);
 
 	[Fact]
-	public void G1_TitleFadesInAndAKeyAfterTheFirstSecondLoadsTheGame()
+	public void TitleFadesInAndAKeyAfterTheFirstSecondLoadsTheGame()
 	{
 		Scenes.Register();
 		Engine.LoadScene(0);
@@ -69,7 +69,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G2_GameStartsWithTwoShuffledSectionsAndTheHud()
+	public void GameStartsWithTwoShuffledSectionsAndTheHud()
 	{
 		PlayerPrefs.SetInt("BestScore", 321);
 		PlayerPrefs.SetInt("Coin", 7);
@@ -83,7 +83,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G3_ClimbingScoresLevelsUpRanksUpAndKeepsFourSections()
+	public void ClimbingScoresLevelsUpRanksUpAndKeepsFourSections()
 	{
 		StartGame();
 		Keys(60);
@@ -113,7 +113,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G4_PlayerRunsAndJumpsWithinItsJumpCountAndOnlyWhileInControl()
+	public void PlayerRunsAndJumpsWithinItsJumpCountAndOnlyWhileInControl()
 	{
 		StartGame();
 		Keys(20, KeyCode.RightArrow);
@@ -170,7 +170,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G5_FireSendsAProjectileThatHurtsKnocksBackAndIsRecycled()
+	public void FireSendsAProjectileThatHurtsKnocksBackAndIsRecycled()
 	{
 		StartGame();
 		var lava = Object.FindObjectsOfType<Lavamon>().OrderBy(l => l.transform.position.y).First();
@@ -196,7 +196,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G6_HurtPlayerShakesTheCameraAndAKilledPlayerEndsTheRun()
+	public void HurtPlayerShakesTheCameraAndAKilledPlayerEndsTheRun()
 	{
 		StartGame();
 		Vector3 rest = Camera.main.transform.position;
@@ -222,7 +222,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G7_EnemiesHopChaseAndFireAtThePlayer()
+	public void EnemiesHopChaseAndFireAtThePlayer()
 	{
 		StartGame();
 		var lava = Object.FindObjectsOfType<Lavamon>().OrderBy(l => l.transform.position.y).First();
@@ -256,7 +256,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G8_GameOverRecordsOnceThenTheSelectionWrapsAndRetryRestarts()
+	public void GameOverRecordsOnceThenTheSelectionWrapsAndRetryRestarts()
 	{
 		StartGame();
 		Scores.Posted.Clear();
@@ -290,7 +290,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G8_EscSavesAndGoesToTheTitleAndRSavesAndRestarts()
+	public void EscSavesAndGoesToTheTitleAndRSavesAndRestarts()
 	{
 		StartGame();
 		Place(new Vector3(-42, 26));
@@ -307,7 +307,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G9_AChestBuysItsItemOnceAndStaysBoughtAfterARestart()
+	public void AChestBuysItsItemOnceAndStaysBoughtAfterARestart()
 	{
 		StartGame();
 		Place(Chest("Life").transform.position);
@@ -323,7 +323,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G9_ChestsNeedTheirPrerequisiteAndEnoughCoins()
+	public void ChestsNeedTheirPrerequisiteAndEnoughCoins()
 	{
 		PlayerPrefs.SetInt("Coin", 40);
 		StartGame();
@@ -346,7 +346,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G10_WingerFliesThePlayerUpOnlyWhenItsTargetIsWithinTheBest()
+	public void WingerFliesThePlayerUpOnlyWhenItsTargetIsWithinTheBest()
 	{
 		StartGame();
 		Assert.Empty(Object.FindObjectsOfType<Winger>());
@@ -364,7 +364,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G11_MovingPlatformGoesToAndFroAndCarriesItsRider()
+	public void MovingPlatformGoesToAndFroAndCarriesItsRider()
 	{
 		StartGame();
 		var platform = Find<MovingPlatform>();
@@ -385,7 +385,7 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
-	public void G12_LoginFromTheGameOverPanelSignsInAndPostsTheBest()
+	public void LoginFromTheGameOverPanelSignsInAndPostsTheBest()
 	{
 		StartGame();
 		Scores.Posted.Clear();

@@ -160,7 +160,7 @@ public class ItemListTests : EngineTest
 		Assert.Same(At(list, 2), list.GetCurrentItem());
 	}
 
-	/// <summary>Issue 7 item 2: with only items 0 and 1 snappable, a scroll of -3 snaps to item 0, the nearer across the seam.</summary>
+	/// <summary>With only items 0 and 1 snappable, a scroll of -3 snaps to item 0, the nearer across the seam.</summary>
 	[Fact]
 	public void WrapListSnapsToTheNearerSnappableItemAcrossTheSeam()
 	{
